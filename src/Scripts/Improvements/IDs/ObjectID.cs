@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.UI;
+using ModTool.Interface;
+
+public class ObjectID : ModBehaviour
+{
+    public string GOID;
+}

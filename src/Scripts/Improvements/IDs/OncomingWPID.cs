@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.UI;
+using ModTool.Interface;
+
+public class OncomingWPID : ModBehaviour
+{
+    public bool CanSpawnCar = true;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UI;
+using ModTool.Interface;
+
+public class TrafficObstacleID : ModBehaviour
+{
+}
