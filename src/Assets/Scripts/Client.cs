@@ -11,7 +11,7 @@ public class Client : ModBehaviour
 
     int port = 7778;
 
-    string ip = "203.0.113.10";
+    public string ip = "203.0.113.10";
 
     short messageID = 1000;
 

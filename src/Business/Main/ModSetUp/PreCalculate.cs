@@ -279,6 +279,7 @@ public class PreCalculate : ModBehaviour
         StartingRoom = GameObject.FindWithTag("GameController");
         StartingRoom.name = "StartingLine";
         GenSeedResults.text = Seed;
+        TheClient.OutgoingSeed = Seed;
         if (Input.GetKey("left shift") && Input.GetKeyDown("r") && GeneratedSeed || FailTimer > 1f)
         {
             TC.SpawnedBlocks.Clear();
