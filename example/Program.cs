@@ -157,8 +157,9 @@ public static class Program
 
     static void Show(GameObject shown)
     {
-        Console.WriteLine(shown.name + " active=" + shown.activeInHierarchy + " position=" + shown.transform.position + " rotation=" + shown.transform.eulerAngles);
-        foreach (Component component in shown.GetComponents<Component>())
+        Console.WriteLine(shown.name + " active=" + shown.activeInHierarchy + " position=" + shown.transform.position + " rotation=" + shown.transform.eulerAngles
+            + " children=" + string.Join(" ", shown.transform.Cast<Transform>().Select(c => c.name + c.position)));
+        foreach (Component component in shown.GetComponents<Component>().Where(c => !(c is Transform)))
         {
             IEnumerable<string> fields = component.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public)
                 .Select(f => f.Name + "=" + Format(f.GetValue(component)));
@@ -173,11 +174,15 @@ public static class Program
         {
             return texture.width + "x" + texture.height + " (" + Lit(texture) + " lit)";
         }
+        if (value is UnityEngine.Object o)
+        {
+            return o == null ? "null" : o.name;
+        }
         if (value is IEnumerable items && !(value is string))
         {
             return "[" + string.Join(", ", items.Cast<object>().Select(Format)) + "]";
         }
-        return value is null || (value is UnityEngine.Object o && o == null) ? "null" : value.ToString();
+        return value?.ToString() ?? "null";
     }
 
     static int Lit(Texture texture)

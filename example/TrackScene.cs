@@ -54,6 +54,8 @@ public class TrackScene
 
         Make("RoomParent");
         Object.Instantiate(Pieces["Start"], Vector3.zero, Quaternion.identity);
+        // The editor's switch runs before the track builder, so that Shift+R in the editor leaves it
+        GameObject enabler = Make("CreationEnabler");
         GameObject precalculate = Make("Precalculate");
         PreCalculate = precalculate.AddComponent<PreCalculate>();
         WayPoints = precalculate.AddComponent<AllWayPoints>();
@@ -131,7 +133,7 @@ public class TrackScene
         Timer.Countdown = true;
 
         Pause = Make("PauseDetection").AddComponent<PauseDetection>();
-        Enabler = Make("CreationEnabler").AddComponent<CreationEnabler>();
+        Enabler = enabler.AddComponent<CreationEnabler>();
         Pause.MenuCanvas = new[] { pauseMenu };
         Pause.SpawnerCamera = Make("SpawnerCamera");
         Pause.SpawnerCamera.AddComponent<Camera>();
@@ -260,9 +262,10 @@ public class TrackScene
             GameObject road = Make("CrossRoad", piece, 0, 0, 10);
             road.transform.localEulerAngles = new Vector3(0, 90, 0);
             CrossRoadCars crossing = piece.AddComponent<CrossRoadCars>();
-            crossing.CarsPos = new[] { CrossCar("CrossCar1", road, -3, 30, 180), CrossCar("CrossCar2", road, -3, 45, 180) };
+            crossing.CarsPos = new[] { CrossCar("CrossCar1", road, -3, 30, 180) };
+            crossing.CarsPos2 = new[] { CrossCar("CrossCar2", road, -3, -20, 180) };
             crossing.OpposingCarsPos = new[] { CrossCar("CrossCar3", road, 3, -30, 0) };
-            crossing.CarSpeed = crossing.CarSpeed3 = 10;
+            crossing.CarSpeed = crossing.CarSpeed2 = crossing.CarSpeed3 = 10;
             TrafficLightSwitcher lights = piece.AddComponent<TrafficLightSwitcher>();
             lights.NormalTrafficLights = new[] { Make("TrafficLight", piece, 10, 5, 0).transform };
             lights.CrossRoadTrafficLights = new[] { Make("CrossLight", piece, -10, 5, 20).transform };

@@ -28,11 +28,12 @@ static class Run
         Assert.True(done());
     }
 
-    // The example's scene once its first random track is done.
-    public static TrackScene Built(int maxRooms = 5)
+    // The example's scene once its first random track is done; without traffic on it if asked.
+    public static TrackScene Built(int maxRooms = 5, bool traffic = true)
     {
         var scene = new TrackScene();
         scene.PreCalculate.MaxRooms = maxRooms;
+        scene.WayPoints.CanSpawnCar = traffic;
         Until(() => scene.PreCalculate.GeneratedSeed);
         return scene;
     }
@@ -50,6 +51,19 @@ static class Run
     {
         Input.heldKeys.UnionWith(keys);
         Input.pressedKeys.UnionWith(keys);
+        SceneManager.RunFrame();
+    }
+
+    public static void Click(int button)
+    {
+        Input.heldButtons.Add(button);
+        Input.pressedButtons.Add(button);
+        SceneManager.RunFrame();
+    }
+
+    public static void Scroll(float delta)
+    {
+        Input.axes["Mouse ScrollWheel"] = delta;
         SceneManager.RunFrame();
     }
 }

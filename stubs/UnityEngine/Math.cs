@@ -231,6 +231,11 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
         }
+
+        public override string ToString()
+        {
+            return string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
+        }
     }
 
     public struct Bounds
