@@ -7,13 +7,20 @@ using Object = UnityEngine.Object;
 // J9 to J13: traffic, the crossing, scenery, terrain and the cameras' pictures.
 public class WorldTests
 {
+    // A track from the seed with no cars on it, then the frame in which its cars spawn.
+    static TrackScene WithTraffic(string seed)
+    {
+        TrackScene scene = Run.Built(traffic: false);
+        Run.Load(scene, seed);
+        scene.WayPoints.CanSpawnCar = true;
+        Run.Frames(1);
+        return scene;
+    }
+
     [Fact]
     public void CarsDriveTheLaneAndAreCarriedThroughTheDrain()
     {
-        TrackScene scene = Run.Built(traffic: false);
-        Run.Load(scene, "Start Straight Drain Straight Finish TD1");
-        scene.WayPoints.CanSpawnCar = true;
-        Run.Frames(1);
+        TrackScene scene = WithTraffic("Start Straight Drain Straight Finish TD1");
         Assert.Equal(GameObject.Find("LinePoint").transform, scene.WayPoints.StartingPoints[0]);
         TrafficAI[] cars = Object.FindObjectsOfType<TrafficAI>();
         Assert.Equal(4, cars.Count(c => !c.IsOncoming));
@@ -29,10 +36,7 @@ public class WorldTests
     [Fact]
     public void OncomingCarsDriveBackToTheStartAndLeave()
     {
-        TrackScene scene = Run.Built(traffic: false);
-        Run.Load(scene, "Start Straight Straight Finish TD1");
-        scene.WayPoints.CanSpawnCar = true;
-        Run.Frames(1);
+        WithTraffic("Start Straight Straight Finish TD1");
         TrafficAI car = Object.FindObjectsOfType<TrafficAI>().Single(c => c.IsOncoming && c.transform.position.z > 45);
         Run.Frames(50);
         Assert.InRange(car.transform.position.z, 35, 45);

@@ -7,8 +7,8 @@ public class TrafficAI : ModBehaviour
 {
     public bool IsOncoming = false;
     public int WaypointsIndex;
-    public float ReachDistance = 2f;
 
+    private const float ReachDistance = 2f;
     private AllWayPoints AWP;
     private NavMeshAgent Agent;
     private CarTrigger Trigger;
