@@ -14,7 +14,7 @@ public class TrackTests
     public void RandomTrackIsBuiltAndShownAsItsSeed()
     {
         TrackScene scene = Run.Built(8);
-        Run.Frames(1);
+        Run.Frames(2);
         ObjectID[] rooms = Rooms();
         string[] seed = scene.PreCalculate.GenSeedResults.text.Split(' ');
         Assert.Equal(rooms.Select(r => r.GOID).Append(seed.Last()), seed);
