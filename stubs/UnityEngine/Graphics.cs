@@ -165,7 +165,7 @@ namespace UnityEngine
             List<(BoxCollider box, Bounds bounds)> boxes = null;
             foreach (Camera camera in SceneManager.Live().SelectMany(g => g.GetComponents<Camera>()).Where(c => c.enabled))
             {
-                foreach (MonoBehaviour effect in SceneManager.Behaviours().Where(b => b.gameObject == camera.gameObject && b.GetType().GetMethod("OnRenderImage", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null))
+                foreach (MonoBehaviour effect in camera.gameObject.GetComponents<MonoBehaviour>().Where(b => b.enabled && b.GetType().GetMethod("OnRenderImage", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null))
                 {
                     RenderTexture picture = camera.DepthPicture(boxes ?? (boxes = Physics.Boxes()));
                     SceneManager.Call(effect, "OnRenderImage", picture, camera.targetTexture);

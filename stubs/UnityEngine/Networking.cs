@@ -206,10 +206,11 @@ namespace UnityEngine.Networking
             writer.StartMessage(msgType);
             msg.Serialize(writer);
             writer.FinishMessage();
+            NetworkStream connected = stream;
             try
             {
-                stream?.Write(writer.ToArray());
-                return stream != null;
+                connected?.Write(writer.ToArray());
+                return connected != null;
             }
             catch (Exception e) when (e is IOException || e is ObjectDisposedException)
             {
