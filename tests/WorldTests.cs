@@ -34,6 +34,14 @@ public class WorldTests
     }
 
     [Fact]
+    public void LaneCarsDriveThroughTurnsAndLeave()
+    {
+        WithTraffic("Start Straight Left Right Finish TD1");
+        TrafficAI[] cars = Object.FindObjectsOfType<TrafficAI>().Where(c => !c.IsOncoming).ToArray();
+        Run.Until(() => cars.All(c => c == null));
+    }
+
+    [Fact]
     public void OncomingCarsDriveBackToTheStartAndLeave()
     {
         WithTraffic("Start Straight Straight Finish TD1");

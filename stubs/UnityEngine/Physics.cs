@@ -1,4 +1,5 @@
-// Stand-in of the Unity engine (not the engine): box colliders in world space, triggers and raycasts; no physics solver.
+// Stand-in of the Unity engine (not the engine): box colliders as their transforms place and turn them, triggers
+// by the turned boxes' overlap, raycasts by the boxes' world-axis bounds; no physics solver.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,14 +17,24 @@ namespace UnityEngine
         public Vector3 center;
         public Vector3 size = Vector3.one;
 
+        // The world-space corners of the box: bit 0 of the index is its x side, bit 1 its y side, bit 2 its z side.
+        internal Vector3[] Corners()
+        {
+            var corners = new Vector3[8];
+            for (int corner = 0; corner < 8; corner++)
+            {
+                var offset = new Vector3((corner & 1) - 0.5f, (corner >> 1 & 1) - 0.5f, (corner >> 2 & 1) - 0.5f);
+                corners[corner] = transform.TransformPoint(center + Vector3.Scale(size, offset));
+            }
+            return corners;
+        }
+
         // The world-space bounds of the box.
         internal Bounds WorldBounds()
         {
             Vector3 min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue), max = min * -1;
-            for (int corner = 0; corner < 8; corner++)
+            foreach (Vector3 p in Corners())
             {
-                var offset = new Vector3((corner & 1) - 0.5f, (corner >> 1 & 1) - 0.5f, (corner >> 2 & 1) - 0.5f);
-                Vector3 p = transform.TransformPoint(center + Vector3.Scale(size, offset));
                 min = new Vector3(Math.Min(min.x, p.x), Math.Min(min.y, p.y), Math.Min(min.z, p.z));
                 max = new Vector3(Math.Max(max.x, p.x), Math.Max(max.y, p.y), Math.Max(max.z, p.z));
             }
@@ -95,13 +106,13 @@ namespace UnityEngine
         // A trigger whose box starts or stops overlapping another box gets OnTriggerEnter / OnTriggerExit(other).
         internal static void SendTriggers()
         {
-            List<(BoxCollider box, Bounds bounds)> boxes = Boxes();
+            List<(BoxCollider box, Vector3[] corners)> boxes = SceneManager.Live().SelectMany(g => g.GetComponents<BoxCollider>()).Select(b => (b, b.Corners())).ToList();
             var now = new HashSet<(BoxCollider, BoxCollider)>();
-            foreach ((BoxCollider trigger, Bounds a) in boxes.Where(b => b.box.isTrigger))
+            foreach ((BoxCollider trigger, Vector3[] a) in boxes.Where(b => b.box.isTrigger))
             {
-                foreach ((BoxCollider other, Bounds b) in boxes)
+                foreach ((BoxCollider other, Vector3[] b) in boxes)
                 {
-                    if (other != trigger && a.min.x <= b.max.x && b.min.x <= a.max.x && a.min.y <= b.max.y && b.min.y <= a.max.y && a.min.z <= b.max.z && b.min.z <= a.max.z)
+                    if (other != trigger && Overlap(a, b))
                     {
                         now.Add((trigger, other));
                     }
@@ -117,6 +128,35 @@ namespace UnityEngine
             }
             overlaps.Clear();
             overlaps.UnionWith(now);
+        }
+
+        // Two boxes overlap unless their corners fall apart along one of the separating axes: the faces'
+        // normals of either box and the crosses of their edges.
+        static bool Overlap(Vector3[] a, Vector3[] b)
+        {
+            Vector3[] edgesA = { a[1] - a[0], a[2] - a[0], a[4] - a[0] }, edgesB = { b[1] - b[0], b[2] - b[0], b[4] - b[0] };
+            var axes = new List<Vector3>();
+            foreach (Vector3[] edges in new[] { edgesA, edgesB })
+            {
+                axes.Add(Vector3.Cross(edges[1], edges[2]));
+                axes.Add(Vector3.Cross(edges[2], edges[0]));
+                axes.Add(Vector3.Cross(edges[0], edges[1]));
+            }
+            axes.AddRange(edgesA.SelectMany(e => edgesB.Select(f => Vector3.Cross(e, f))));
+            foreach (Vector3 axis in axes.Select(x => x.normalized).Where(x => x != Vector3.zero))
+            {
+                float[] onA = a.Select(p => Dot(p, axis)).ToArray(), onB = b.Select(p => Dot(p, axis)).ToArray();
+                if (onA.Max() < onB.Min() - 1e-4f || onB.Max() < onA.Min() - 1e-4f)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        static float Dot(Vector3 a, Vector3 b)
+        {
+            return a.x * b.x + a.y * b.y + a.z * b.z;
         }
 
         static void Send(BoxCollider trigger, string message, Collider other)
