@@ -70,6 +70,7 @@ public static class Program
                 Input.heldButtons.Add(0);
                 Input.axes["Mouse X"] = Number(words[1]);
                 Input.axes["Mouse Y"] = Number(words[2]);
+                Input.axes["Mouse ScrollWheel"] = words.Length > 3 ? Number(words[3]) : 0;
                 Run(1);
                 break;
             case "type":
