@@ -57,9 +57,14 @@ namespace UnityEngine
     {
         internal static readonly HashSet<(BoxCollider, BoxCollider)> overlaps = new HashSet<(BoxCollider, BoxCollider)>();
 
+        static IEnumerable<BoxCollider> Colliders()
+        {
+            return SceneManager.Live().SelectMany(g => g.GetComponents<BoxCollider>());
+        }
+
         internal static List<(BoxCollider box, Bounds bounds)> Boxes()
         {
-            return SceneManager.Live().SelectMany(g => g.GetComponents<BoxCollider>()).Select(b => (b, b.WorldBounds())).ToList();
+            return Colliders().Select(b => (b, b.WorldBounds())).ToList();
         }
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
@@ -106,7 +111,7 @@ namespace UnityEngine
         // A trigger whose box starts or stops overlapping another box gets OnTriggerEnter / OnTriggerExit(other).
         internal static void SendTriggers()
         {
-            List<(BoxCollider box, Vector3[] corners)> boxes = SceneManager.Live().SelectMany(g => g.GetComponents<BoxCollider>()).Select(b => (b, b.Corners())).ToList();
+            List<(BoxCollider box, Vector3[] corners)> boxes = Colliders().Select(b => (b, b.Corners())).ToList();
             var now = new HashSet<(BoxCollider, BoxCollider)>();
             foreach ((BoxCollider trigger, Vector3[] a) in boxes.Where(b => b.box.isTrigger))
             {
