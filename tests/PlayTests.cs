@@ -132,6 +132,15 @@ public class PlayTests
         Assert.Equal(100, map.orthographicSize, 1);
         Assert.Equal(0.25f, map.rect.width, 2);
         Assert.Equal(scene.MainCamera.transform.position.z, map.transform.position.z, 1);
+
+        // With no rooms in the scene the minimap still follows
+        foreach (ObjectID room in Object.FindObjectsOfType<ObjectID>())
+        {
+            Object.Destroy(room.gameObject);
+        }
+        scene.MainCamera.transform.position = new Vector3(0, 40, 300);
+        Run.Frames(100);
+        Assert.Equal(300, map.transform.position.z, 1);
     }
 
     [Fact]

@@ -13,7 +13,11 @@ public class TrackTests
     [Fact]
     public void RandomTrackIsBuiltAndShownAsItsSeed()
     {
-        TrackScene scene = Run.Built(8);
+        // The room parent left unassigned in the scene is looked up by name
+        var scene = new TrackScene();
+        scene.PreCalculate.MaxRooms = 8;
+        scene.PreCalculate.TheRoomParent = null;
+        Run.Until(() => scene.PreCalculate.GeneratedSeed);
         Run.Frames(2);
         ObjectID[] rooms = Rooms();
         string[] seed = scene.PreCalculate.GenSeedResults.text.Split(' ');
@@ -67,6 +71,12 @@ public class TrackTests
         Assert.Equal("Night", RenderSettings.skybox.name);
         Assert.True(scene.Objects["NightLight"].activeSelf);
         Assert.True(scene.Objects["Spotlight"].GetComponent<Light>().enabled);
+
+        // A seed that ends in a piece builds that piece once
+        scene.PreCalculate.textField.text = "Start Straight Left";
+        scene.PreCalculate.ManualSeed();
+        Run.Frames(20);
+        Assert.Equal(new[] { "Start", "Straight", "Left" }, Rooms().Select(r => r.GOID));
     }
 
     [Fact]

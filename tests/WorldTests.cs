@@ -31,6 +31,24 @@ public class WorldTests
         Run.Frames(20);
         Assert.True(drainCar.transform.position.z >= 59);
         Assert.Equal(4, drainCar.WaypointsIndex);
+
+        // A car holds while any car is in its brake trigger
+        CarTrigger brake = cars.First(c => c.IsOncoming).transform.parent.GetComponentInChildren<CarTrigger>();
+        Vector3 ahead = brake.transform.TransformPoint(new Vector3(0, 0.75f, 5));
+        GameObject first = new GameObject("Car2"), second = new GameObject("Car3");
+        first.AddComponent<BoxCollider>();
+        second.AddComponent<BoxCollider>();
+        first.transform.position = second.transform.position = ahead;
+        Run.Frames(1);
+        second.transform.position = ahead + Vector3.up * 50;
+        Run.Frames(1);
+        Assert.True(brake.IsBraking);
+        first.transform.position = ahead + Vector3.up * 50;
+        Run.Frames(1);
+        Assert.False(brake.IsBraking);
+
+        // and drives on when the car ahead leaves the lane inside it
+        Run.Until(() => cars.All(c => c == null));
     }
 
     [Fact]

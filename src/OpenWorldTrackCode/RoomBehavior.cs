@@ -89,13 +89,13 @@ public class RoomBehavior: ModBehaviour
 
 
 
-            IndexRotation = (int)Mathf.Repeat(IndexRotation, AllPieces.Length - 1);
             IndexRotation++;
+            IndexRotation = (int)Mathf.Repeat(IndexRotation, AllPieces.Length);
             if (RoomOption.GenerateFromSeed)
             {
                 CanSpawnRoom = false;
 
-                if (AllPieces[IndexRotation].GetComponent<ObjectID>().GOID == RoomOption.SeedArray[RoomOption.CurrSeedArrayIndex] && RoomOption.SpawnedRoomIds.Count != RoomOption.SeedArray.Count)
+                if (RoomOption.CurrSeedArrayIndex < RoomOption.SeedArray.Count && AllPieces[IndexRotation].GetComponent<ObjectID>().GOID == RoomOption.SeedArray[RoomOption.CurrSeedArrayIndex] && RoomOption.SpawnedRoomIds.Count != RoomOption.SeedArray.Count)
                 {
                     RoomOption.CurrSeedArrayIndex++;
                     SpawnedRoom = Instantiate(AllPieces[IndexRotation], SnapPoint.transform.position, SnapPoint.transform.rotation) as GameObject;

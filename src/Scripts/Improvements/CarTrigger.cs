@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using ModTool.Interface;
@@ -8,9 +9,19 @@ public class CarTrigger : ModBehaviour
 
     public bool IsBraking = false;
 
+    private List<Collider> CarsInside = new List<Collider>();
+
+    void Update()
+    {
+        //A car destroyed inside the trigger never leaves it
+        CarsInside.RemoveAll(car => car == null);
+        IsBraking = CarsInside.Count > 0;
+    }
+
     void OnTriggerEnter(Collider other)
     {
         if (other.name == "Car1" || other.name == "Car2" || other.name == "Car3") {
+            CarsInside.Add(other);
             IsBraking = true;
         }
     }
@@ -18,7 +29,8 @@ public class CarTrigger : ModBehaviour
     void OnTriggerExit(Collider other)
     {
         if (other.name == "Car1" || other.name == "Car2" || other.name == "Car3") {
-            IsBraking = false;
+            CarsInside.Remove(other);
+            IsBraking = CarsInside.Count > 0;
         }
     }
 }

@@ -68,15 +68,21 @@ public class PauseDetection : ModBehaviour
         SpawnedRoomIds = FindObjectsOfType<ObjectID>() as ObjectID[];
 
         //Find the distance between the first and the last spawned object to zoom out the cam
-        PointsDist = Vector3.Distance(SpawnedRoomIds[0].transform.position, SpawnedRoomIds[SpawnedRoomIds.Length - 1].transform.position);
+        if (SpawnedRoomIds.Length > 0)
+        {
+            PointsDist = Vector3.Distance(SpawnedRoomIds[0].transform.position, SpawnedRoomIds[SpawnedRoomIds.Length - 1].transform.position);
+        }
 
         //Update the camera to work the way that it needs to, this is for the pause menu only
         if (MenuActive == true) 
         {
             //If the menu is displayed, zoom out the camera to show the whole track
             TempSize = PointsDist;
-            TempPosX = Mathf.Lerp(SpawnedRoomIds[0].transform.position.x, SpawnedRoomIds[SpawnedRoomIds.Length - 1].transform.position.x, 0.5f);
-            TempPosZ = Mathf.Lerp(SpawnedRoomIds[0].transform.position.z, SpawnedRoomIds[SpawnedRoomIds.Length - 1].transform.position.z, 0.5f);
+            if (SpawnedRoomIds.Length > 0)
+            {
+                TempPosX = Mathf.Lerp(SpawnedRoomIds[0].transform.position.x, SpawnedRoomIds[SpawnedRoomIds.Length - 1].transform.position.x, 0.5f);
+                TempPosZ = Mathf.Lerp(SpawnedRoomIds[0].transform.position.z, SpawnedRoomIds[SpawnedRoomIds.Length - 1].transform.position.z, 0.5f);
+            }
             TempViewportRect = new Vector2(1,1);
             TempRot = 0f;
         }else{

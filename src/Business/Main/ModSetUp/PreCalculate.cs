@@ -201,6 +201,7 @@ public class PreCalculate : ModBehaviour
                     }
                     else
                     {
+                        SpawnFromSeedV2 = false;
                         break;
                     }
                 }
@@ -313,6 +314,11 @@ public class PreCalculate : ModBehaviour
 
         }
 
+        if (TheRoomParent == null)
+        {
+            TheRoomParent = GameObject.Find("RoomParent");
+        }
+
         if (!GeneratedSeed)
         {
             SpawnedRooms = TheRoomParent.GetComponentsInChildren<RoomBehavior>().ToList();
@@ -320,11 +326,6 @@ public class PreCalculate : ModBehaviour
         }
 
         GeneratedSeedArray = Seed.Split(' ').ToList();
-
-        if (TheRoomParent == null)
-        {
-            TheRoomParent = GameObject.Find("RoomParent");
-        }
 
         if (!GeneratedSeed)
         {
