@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// J5 to J8: the track editor, the time trial, the pause map and the intro fly-over.
+// The track editor, the time trial, the pause map and the intro fly-over.
 public class PlayTests
 {
     static TrackScene Editing()

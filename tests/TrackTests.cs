@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// J1 to J4: random tracks, their length, seeds typed in and seeds from the server.
+// Random tracks, their length, seeds typed in and seeds from the server.
 public class TrackTests
 {
     static ObjectID[] Rooms()

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// J9 to J13: traffic, the crossing, scenery, terrain and the cameras' pictures.
+// Traffic, the crossing, scenery, terrain and the cameras' pictures.
 public class WorldTests
 {
     // A track from the seed with no cars on it, then the frame in which its cars spawn.
