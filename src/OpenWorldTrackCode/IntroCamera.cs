@@ -28,12 +28,12 @@ public class IntroCamera : ModBehaviour
     private void LateUpdate()
     {
         if (GameObject.Find("Player_Human") && Input.anyKey)
-            ((Component)transform).GetComponent<IntroCamera>().enabled = false;
+            transform.GetComponent<IntroCamera>().enabled = false;
 
         
-            Vector3 PosDelta = mainCamera.transform.position;
-            CamVelocity = (PosDelta - PrevPos) / Time.deltaTime;
-            PrevPos = PosDelta;
+            Vector3 CurrentPos = mainCamera.transform.position;
+            CamVelocity = (CurrentPos - PrevPos) / Time.deltaTime;
+            PrevPos = CurrentPos;
 
         if (Precal.SpawnedRooms.Count < 1)
         {
