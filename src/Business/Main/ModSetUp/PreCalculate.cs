@@ -141,9 +141,9 @@ public class PreCalculate : ModBehaviour
             GenerateFromSeed = true;
             GeneratedSeed = false;
             CurrSeedArrayIndex = 1;
-            foreach (ObjectID hi in SpawnedRoomIds)
+            foreach (ObjectID roomId in SpawnedRoomIds)
             {
-                Destroy(hi.gameObject);
+                Destroy(roomId.gameObject);
             }
             foreach (Transform spawned in GameObject.Find("RoomParent").transform)
             {
