@@ -38,16 +38,16 @@ public class TerrainMorphing : ModBehaviour
         FinalResults.Apply();
 
         TerrainData data = LevelTerrain.terrainData;
-        int q = data.heightmapResolution;
-        int t = data.heightmapResolution;
-        float[,] heightMap = data.GetHeights(0, 0, q, t);
+        int heightmapWidth = data.heightmapResolution;
+        int heightmapHeight = data.heightmapResolution;
+        float[,] heightMap = data.GetHeights(0, 0, heightmapWidth, heightmapHeight);
 
-        for (int y = 0; y < t; y++)
+        for (int y = 0; y < heightmapHeight; y++)
         {
-            for (int x = 0; x < q; x++)
+            for (int x = 0; x < heightmapWidth; x++)
             {
-                float xProgress = 1f / q * x * RenderTextureHeight.width;
-                float yProgress = 1f / t * y * RenderTextureHeight.height;
+                float xProgress = 1f / heightmapWidth * x * RenderTextureHeight.width;
+                float yProgress = 1f / heightmapHeight * y * RenderTextureHeight.height;
                 Color pixel = FinalResults.GetPixel((int)xProgress, (int)yProgress);
                 float greyScale = pixel.grayscale;
                 float heightCube = greyScale * greyScale * greyScale;
