@@ -47,15 +47,15 @@ public class TrackCreation : ModBehaviour
             bikeLight.enabled = false;
             TimeButton.text = "Time: Dusk";
             RenderSettings.skybox = TimeofDay1;
-            Color newCol2;
-            if (ColorUtility.TryParseHtmlString("#8292BA", out newCol2))
-                RenderSettings.ambientSkyColor = newCol2;
-            Color newCol5;
-            if (ColorUtility.TryParseHtmlString("#9D8AA3", out newCol5))
-                RenderSettings.ambientEquatorColor = newCol5;
-            Color newCol4;
-            if (ColorUtility.TryParseHtmlString("2A2733", out newCol4))
-                RenderSettings.ambientGroundColor = newCol4;
+            Color skyColor;
+            if (ColorUtility.TryParseHtmlString("#8292BA", out skyColor))
+                RenderSettings.ambientSkyColor = skyColor;
+            Color equatorColor;
+            if (ColorUtility.TryParseHtmlString("#9D8AA3", out equatorColor))
+                RenderSettings.ambientEquatorColor = equatorColor;
+            Color groundColor;
+            if (ColorUtility.TryParseHtmlString("2A2733", out groundColor))
+                RenderSettings.ambientGroundColor = groundColor;
             Light1.SetActive(true);
             Light2.SetActive(false);
             WaterMaterial.SetColor("_WaterFogColor", new Color(47f / 255f, 66f / 255f, 97f / 255f));
@@ -66,15 +66,15 @@ public class TrackCreation : ModBehaviour
             bikeLight.enabled = true;
             TimeButton.text = "Time: Night";
             RenderSettings.skybox = TimeofDay2;
-            Color newCol1;
-            if (ColorUtility.TryParseHtmlString("#1B2A49", out newCol1))
-                RenderSettings.ambientSkyColor = newCol1;
-            Color newCol3;
-            if (ColorUtility.TryParseHtmlString("#111F29", out newCol3))
-                RenderSettings.ambientEquatorColor = newCol3;
-            Color newCol;
-            if (ColorUtility.TryParseHtmlString("#0C0B09", out newCol))
-                RenderSettings.ambientGroundColor = newCol;
+            Color skyColor;
+            if (ColorUtility.TryParseHtmlString("#1B2A49", out skyColor))
+                RenderSettings.ambientSkyColor = skyColor;
+            Color equatorColor;
+            if (ColorUtility.TryParseHtmlString("#111F29", out equatorColor))
+                RenderSettings.ambientEquatorColor = equatorColor;
+            Color groundColor;
+            if (ColorUtility.TryParseHtmlString("#0C0B09", out groundColor))
+                RenderSettings.ambientGroundColor = groundColor;
             Light1.SetActive(false);
             Light2.SetActive(true);
             WaterMaterial.SetColor("_WaterFogColor", new Color(18f / 255f, 29f / 255f, 47f / 255f));
