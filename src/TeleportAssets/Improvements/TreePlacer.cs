@@ -37,12 +37,12 @@ public class TreePlacer : ModBehaviour
             {
                 if (VertColors[CurrSpawnIndex] == new Color(0,0,0,1)) 
                 {
-                    float Randomint = UnityEngine.Random.Range(0.8f, 3);
+                    float TreeScale = UnityEngine.Random.Range(0.8f, 3);
                     GameObject TempObject = null;
                     SpawnIndex.Add(CurrSpawnIndex);
                     SpawnedTrees.Add(TempObject = Instantiate(TreePrefab, InstantiatedMesh.vertices[CurrSpawnIndex], Quaternion.identity) as GameObject);
                     TempObject.transform.position = LocToWorldMatr.MultiplyPoint3x4(InstantiatedMesh.vertices[CurrSpawnIndex]);
-                    TempObject.transform.localScale = new Vector3(Randomint, Randomint, Randomint);
+                    TempObject.transform.localScale = new Vector3(TreeScale, TreeScale, TreeScale);
                     VertColors[CurrSpawnIndex] = Color.white;
                 }
             }
