@@ -171,8 +171,8 @@ public class Client : ModBehaviour
 
         if (message.message.Contains("Seed:"))
         {
-            string[] SplitSeed2 = message.message.Split(':');
-            RecievedSeeds.Add(SplitSeed2[1]);
+            string[] SplitSeed = message.message.Split(':');
+            RecievedSeeds.Add(SplitSeed[1]);
         }
 
     }
