@@ -65,7 +65,7 @@ public class PauseDetection : ModBehaviour
         }
 
         //Get all of the extra objects
-        SpawnedRoomIds = FindObjectsOfType<ObjectID>() as ObjectID[];
+        SpawnedRoomIds = FindObjectsOfType<ObjectID>();
 
         //Find the distance between the first and the last spawned object to zoom out the cam
         if (SpawnedRoomIds.Length > 0)
